@@ -150,6 +150,19 @@ namespace AemCompanion
 			mLastNotificationClickAction = onClick;
 		}
 
+		public void EnableNotifications(string host)
+		{
+			TargetAemHost = host;
+			mPoll.Start();
+			mPolling = true;
+		}
+
+		public void DisableNotifications()
+		{
+			mPoll.Stop();
+			mPolling = false;
+		}
+
 		public bool IsNotificationsEnabled()
 		{
 			return mPolling;

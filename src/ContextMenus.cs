@@ -52,6 +52,7 @@ namespace AemCompanion
         private ToolStripMenuItem mLogsItem;
         private ToolStripMenuItem mClearCacheItem;
         private ToolStripMenuItem mManualLoginItem;
+        private ToolStripItem[] mHiddenItems;
 
         private NamedPipeServer mPipeServer;
 
@@ -102,6 +103,7 @@ namespace AemCompanion
             mProxy.OnCacheSize += mProxy_OnCacheSize;
             mProxy.OnSavePreferences += mProxy_OnSavePreferences;
             mProxy.OnShowAssetStatus += mProxy_OnShowAssetStatus;
+            mProxy.OnToggleDialog += mProxy_OnToggleDialog;
 
             mProxy.OnStatusChange += mProxy_OnStatusChange;
 
@@ -329,6 +331,7 @@ namespace AemCompanion
             mLowDiskSpace = false; // will be flipped later on in this method if this condition is true
 
             Properties.Settings.Default.CachePath = cachePath;
+            Properties.Settings.Default.Host = mountedHost;
             Properties.Settings.Default.Save();
 
             //To keep AEM Sync host in sync with Web Dav host.
@@ -548,6 +551,13 @@ namespace AemCompanion
             optionsItem.DropDownItems.Add(mLogsItem);
             optionsItem.DropDownItems.Add(mClearCacheItem);
             optionsItem.DropDownItems.Add(mManualLoginItem);
+            mHiddenItems = new ToolStripItem[] {
+                new ToolStripMenuItem("More Info...", null, MoreInfo_Click),
+                new ToolStripMenuItem("Upload Folder...", null, UploadFolderDebug_Click),
+                new ToolStripMenuItem("Reveal Desktop...", null, RevealDesktop_Click),
+                new ToolStripMenuItem("View on Web...", null, ViewWeb_Click),
+                new ToolStripMenuItem("Checked Out Assets...", null, Checkout_Click) };
+            optionsItem.DropDownItems.AddRange(mHiddenItems);
             menu.Items.Add(optionsItem);
 
             menu.Items.Add(new ToolStripSeparator());
@@ -580,6 +590,10 @@ namespace AemCompanion
         public void SetHiddenItemsState(bool show)
         {
             mManualLoginItem.Visible = show;
+            foreach (ToolStripItem item in mHiddenItems)
+            {
+                item.Visible = show;
+            }
         }
 
         private void mManualLoginItem_Click(object sender, EventArgs e)
@@ -950,6 +964,10 @@ namespace AemCompanion
         {
             log.DebugFormat("ShowUploadFolder: entering with folderPath: {0}", folderPath);
 
+            if (!String.IsNullOrEmpty(folderPath) || !String.IsNullOrEmpty(targetPath))
+            {
+                mProxy.SetFolder(folderPath, targetPath);
+            }
             dlgFolderUpload.ForceShow();
         }
 
@@ -1059,7 +1077,7 @@ namespace AemCompanion
             DialogResult result = dlg.ShowDialog();
             if (result == DialogResult.OK)
             {
-                ProcessExecutor.WriteToPipe(WebHandler.MoreInfoRequest, dlg.CheckoutPath, false);
+                ProcessExecutor.WriteToPipe(WebHandler.MoreInfoRequest, WebHandler.UrlEncode(dlg.CheckoutPath), false);
             }
         }
 
@@ -1091,7 +1109,7 @@ namespace AemCompanion
             DialogResult result = dlg.ShowDialog();
             if (result == DialogResult.OK)
             {
-                ProcessExecutor.WriteToPipe(WebHandler.OpenWebRequest, dlg.CheckoutPath, false);
+                ProcessExecutor.WriteToPipe(WebHandler.OpenWebRequest, WebHandler.UrlEncode(dlg.CheckoutPath), false);
             }
         }
 
@@ -1139,6 +1157,10 @@ namespace AemCompanion
         private string GetStartupShortcut(Environment.SpecialFolder searchPath)
         {
             string startupFolder = Environment.GetFolderPath(searchPath);
+            if (!Directory.Exists(startupFolder))
+            {
+                return null;
+            }
 
             string foundShortcutPath = null;
             string[] files = Directory.GetFiles(startupFolder);

@@ -133,7 +133,7 @@ namespace AemCompanion
                     
                     // The running instance is notified through the pipe so it can show that the
                     // log level changed.
-                    ProcessExecutor.WriteToPipe(WebHandler.NotificationRequest, String.Format(Properties.Resources.LogLevelUpdated, args[1]), false);
+                    ProcessExecutor.WriteToPipe(WebHandler.NotificationRequest, WebHandler.UrlEncode(String.Format(Properties.Resources.LogLevelUpdated, args[1])), false);
                 }
                 else if (args[0] == WebHandler.UploadFolderRequest)
                 {
@@ -146,7 +146,7 @@ namespace AemCompanion
                     // pass the folder to upload on to the running instance
                     string folder = args[1];
                     log.DebugFormat("Uploading folder {0}", folder);
-                    ProcessExecutor.WriteToPipe(WebHandler.UploadFolderRequest, folder, false);
+                    ProcessExecutor.WriteToPipe(WebHandler.UploadFolderRequest, WebHandler.UrlEncode(folder), false);
                 }
                 else
                 {
