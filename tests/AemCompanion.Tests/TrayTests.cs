@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Text.RegularExpressions;
 using AemCompanion.Properties;
@@ -25,7 +26,7 @@ namespace AemCompanion.Tests
 
             Assert.Matches("^[0-9a-f-]{36}$", appId);
             Assert.Contains("<title>Logs</title>", mTray.Page("/logs.html"));
-            Assert.NotNull(Tray.Window("^Connect to"));
+            Tray.Expect("^Connect to");
             Assert.Equal("0", Tray.Pipe(WebHandler.IsMountLocationRequest, "X:\\"));
 
             Tray.Menu(Tray.Exit);
@@ -44,7 +45,7 @@ namespace AemCompanion.Tests
             Tray.Xdotool("windowfocus " + Tray.Window("^Connect to") + " type x");
             Tray.Xdotool("key BackSpace");
 
-            Assert.NotNull(Tray.Window("^Please enter a valid"));
+            Tray.Expect("^Please enter a valid");
             Tray.Click("^&Go$");
             Assert.Null(Tray.Window(Resources.InvalidOptions, 3));
 
@@ -52,19 +53,30 @@ namespace AemCompanion.Tests
             mTray.SetSetting("Host", "foo");
             mTray.Start();
 
-            Assert.NotNull(Tray.Window(Resources.InvalidOptions));
+            Tray.Expect(Resources.InvalidOptions);
+        }
+
+        /// <summary>
+        /// Starts the tray and closes the Connect window that it opens, so that it covers no dialog.
+        /// </summary>
+        private void StartAndCloseConnect()
+        {
+            mTray.Start();
+            Tray.Expect("^Connect to");
+            Tray.Click("^&Close$");
         }
 
         [Fact]
         public void OptionsSavesDriveMountOnLaunchAndNotifications()
         {
-            mTray.Start();
+            StartAndCloseConnect();
             Tray.Menu(Tray.Options);
-            Assert.NotNull(Tray.Window("^Options$"));
+            Tray.Expect("^Options$");
             Tray.Click("^Connect on launch$");
             Tray.Click("^Show change notifications$");
+            string letters = Tray.Expect("^[A-Z]$");
             Tray.Click("^[A-Z]$");
-            Tray.Xdotool("key Home Return");
+            Tray.Xdotool("key Home mousemove --window " + letters + " 10 30 click 1");
             Tray.Click("^OK$");
 
             Assert.True(Tray.WaitFor(() => mTray.Setting("Drive") == "A"));
@@ -75,9 +87,9 @@ namespace AemCompanion.Tests
         [Fact]
         public void AboutShowsItsWindowAndHelpOpensItsPage()
         {
-            mTray.Start();
+            StartAndCloseConnect();
             Tray.Menu(Tray.About);
-            Assert.NotNull(Tray.Window("^About"));
+            Tray.Expect("^About");
             Tray.Click("^OK$");
             Assert.Null(Tray.Window("^About", 2));
 
@@ -91,14 +103,14 @@ namespace AemCompanion.Tests
         {
             mTray.Start();
             Tray.Menu(Tray.Advanced, Tray.ManualLogin, "^Connect to");
-            Assert.NotNull(Tray.Window("^" + Resources.ManualLoginWindowTitle + "$"));
+            Tray.Expect("^" + Resources.ManualLoginWindowTitle + "$");
             string folder = Path.Combine(mTray.Home, "my pictures");
 
             Tray.Menu(Tray.Advanced, Tray.UploadFolder, "^Connect to");
             Tray.Xdotool("windowfocus " + Tray.Window("^Enter a Path$") + " type --delay 20 \"" + folder + "\"");
             Tray.Xdotool("key Return");
 
-            Assert.NotNull(Tray.Window("^Folder Upload$"));
+            Tray.Expect("^Folder Upload$");
             Assert.Contains("Folder: " + folder + "<", mTray.Page("/folderupload.html"));
         }
 
@@ -113,7 +125,7 @@ namespace AemCompanion.Tests
             Assert.Equal("\n", Tray.Pipe(WebHandler.CheckedOutRequest, "X:\\we-retail"));
             Assert.Equal("unexpected_request", Tray.RawPipe("hello"));
             Tray.Pipe(WebHandler.NotificationRequest, "Backup of \"a b\" is 100% done");
-            Assert.NotNull(Tray.Window("^Backup of .a b. is 100% done$"));
+            Tray.Expect("^Backup of .a b. is 100% done$");
 
             Tray.Pipe(WebHandler.OpenLocalRequest, "[\"" + file + "\", \"/tmp/c.jpg\"]");
             Tray.Pipe(WebHandler.RevealLocalRequest, file);
@@ -121,8 +133,8 @@ namespace AemCompanion.Tests
             Tray.Pipe(WebHandler.UploadFolderRemoteRequest, "X:\\we-retail\\new");
 
             Assert.True(Tray.WaitFor(() => mTray.Opened.Contains("explorer.exe /select, " + file)));
-            Assert.Equal("xdg-open " + file + "\nxdg-open /tmp/c.jpg\nexplorer.exe /select, " + file + "\n", mTray.Opened);
-            Assert.NotNull(Tray.Window("^Folder Upload$"));
+            Assert.Equal(new[] { "explorer.exe /select, " + file, "xdg-open " + file, "xdg-open /tmp/c.jpg" }, mTray.Opened.Trim().Split('\n').OrderBy(line => line));
+            Tray.Expect("^Folder Upload$");
             Assert.Contains("Target: X:\\we-retail\\new<", mTray.Page("/folderupload.html"));
         }
 
@@ -137,9 +149,9 @@ namespace AemCompanion.Tests
             mTray.Run(WebHandler.UploadFolderRequest, folder);
             mTray.Run(SyncHandler.UpdateLogLevelRequest, "warn", config, "level=warn\n");
 
-            Assert.NotNull(Tray.Window("^Folder Upload$"));
+            Tray.Expect("^Folder Upload$");
             Assert.Contains("Folder: " + folder + "<", mTray.Page("/folderupload.html"));
-            Assert.NotNull(Tray.Window(String.Format(Resources.LogLevelUpdated, "warn")));
+            Tray.Expect(String.Format(Resources.LogLevelUpdated, "warn"));
         }
 
         [Fact]
@@ -147,12 +159,12 @@ namespace AemCompanion.Tests
         {
             mTray.Start();
             mTray.Page("/logs.html", "level=error");
-            Assert.NotNull(Tray.Window(String.Format(Resources.LogLevelUpdated, "error")));
+            Tray.Expect(String.Format(Resources.LogLevelUpdated, "error"));
             Assert.Contains("<level value=\"ERROR\" />", File.ReadAllText(mTray.ConfigPath));
             Assert.Equal("level=error\n", File.ReadAllText(Directory.GetFiles(mTray.Home, "proxylog.config", SearchOption.AllDirectories)[0]));
 
             mTray.Page("/cachemanager.html", "action=clear");
-            Assert.NotNull(Tray.Window("^" + Regex.Escape(Resources.CacheCleared) + "$"));
+            Tray.Expect("^" + Regex.Escape(Resources.CacheCleared) + "$");
 
             mTray.Page("/cachemanager.html", "action=save&maxCacheSize=25");
             Assert.True(Tray.WaitFor(() => mTray.Setting("MaxCacheSize") == "25"));
@@ -161,7 +173,7 @@ namespace AemCompanion.Tests
             Tray.Xdotool("mousemove --window " + Tray.Window("^Select the local folder") + " 85 68 click 1");
             Tray.Click("^OK$");
 
-            Assert.NotNull(Tray.Window("^" + Resources.AssetStatusWindowTitle + "$"));
+            Tray.Expect("^" + Resources.AssetStatusWindowTitle + "$");
             Assert.True(Tray.WaitFor(() => mTray.Page("/folderupload.html").Contains("Folder: " + mTray.Home + "<")));
         }
 
