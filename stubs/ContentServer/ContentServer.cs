@@ -1,3 +1,5 @@
+// Plain stand-in for the remote content server, which can't be had here.
+// This file holds the HTTP server: login, listings, files, uploads and the changes feed.
 using System;
 using System.Collections.Generic;
 using System.IO;

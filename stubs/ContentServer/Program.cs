@@ -1,5 +1,5 @@
 // This program stands in for the remote content server, which cannot be had here.
-// It is a plain stand-in for the tray program's local backend and for tests: it serves
+// It is a plain stand-in used by the tray program's local backend and by tests: it serves
 // a local folder as /content/dam/..., with a form login, a token cookie, uploads by PUT
 // and a feed of changes, and nothing more. It listens on localhost only.
 

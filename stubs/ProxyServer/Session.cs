@@ -167,7 +167,8 @@ namespace ProxyServer
         }
 
         /// <summary>
-        /// Downloads the asset of an asset URL (scheme:/path?action=..) into the cache and asks the tray to open it.
+        /// Downloads the asset of an asset URL (scheme:/path?action=..) into the cache and asks the tray to open it;
+        /// tells the tray once when the download still runs after 5 seconds.
         /// </summary>
         public void Download(string assetUrl)
         {
@@ -177,14 +178,19 @@ namespace ProxyServer
             char separator = Path.DirectorySeparatorChar;
             string local = Path.Combine(CacheFolder, ContentPath.TrimStart('/').Replace('/', separator), relative.Replace('/', separator));
             Wire.Send("status", new JObject { ["status"] = "TRANSFERRING" });
-            int status = Call(Request("GET", ContentUrl(relative), Cookies), null, response =>
+            int status;
+            using (new Timer(state => Wire.Send("notification", new JObject { ["name"] = "longdownload" }), null, 5000, Timeout.Infinite))
             {
-                Directory.CreateDirectory(Path.GetDirectoryName(local));
-                using (FileStream file = File.Create(local))
+                status = Call(Request("GET", ContentUrl(relative), Cookies), null, response =>
                 {
-                    response.GetResponseStream().CopyTo(file);
-                }
-            });
+                    Directory.CreateDirectory(Path.GetDirectoryName(local));
+                    using (FileStream file = File.Create(local))
+                    {
+                        response.GetResponseStream().CopyTo(file);
+                    }
+                });
+            }
+
             if (status == 401)
             {
                 Unauthorized(relative);
