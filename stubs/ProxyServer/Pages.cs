@@ -239,7 +239,7 @@ namespace ProxyServer
                 string missing = string.Join(", ", new[] { current == null ? "a session" : null, string.IsNullOrEmpty(folder) ? "a folder" : null, string.IsNullOrEmpty(target) ? "a target" : null }.Where(m => m != null));
                 if (missing.Length > 0)
                 {
-                    message = "Upload needs " + string.Join(", ", missing);
+                    message = "Upload needs " + missing;
                 }
                 else if (current.StartUpload(folder, target))
                 {

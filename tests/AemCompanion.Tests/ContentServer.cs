@@ -33,7 +33,7 @@ namespace AemCompanion.Tests
 
         public void Start()
         {
-            string exe = Path.Combine(Tray.RepoRoot, "stubs", "ContentServer", "bin", new DirectoryInfo(Path.Combine(AppContext.BaseDirectory, "..")).Name, "net48", "ContentServer.exe");
+            string exe = Path.Combine(Tray.RepoRoot, "stubs", "ContentServer", "bin", Tray.Configuration, "net48", "ContentServer.exe");
             var info = new ProcessStartInfo("mono", String.Format("\"{0}\" {1} \"{2}\" admin:admin bob:bob", exe, mPort, Folder))
             {
                 UseShellExecute = false,

@@ -204,9 +204,7 @@ namespace AemCompanion.Tests
 
         private static void Prompt(int advancedItem, string text)
         {
-            Tray.Menu(Tray.Advanced, advancedItem, "^" + Resources.AssetStatusWindowTitle + "$");
-            Tray.Xdotool("windowfocus " + Tray.Window("^Enter a Path$") + " type --delay 20 \"" + text.Replace("\\", "\\\\") + "\"");
-            Tray.Xdotool("key Return");
+            Tray.Prompt(advancedItem, text, "^" + Resources.AssetStatusWindowTitle + "$");
         }
 
         public void Dispose()

@@ -106,9 +106,7 @@ namespace AemCompanion.Tests
             Tray.Expect("^" + Resources.ManualLoginWindowTitle + "$");
             string folder = Path.Combine(mTray.Home, "my pictures");
 
-            Tray.Menu(Tray.Advanced, Tray.UploadFolder, "^Connect to");
-            Tray.Xdotool("windowfocus " + Tray.Window("^Enter a Path$") + " type --delay 20 \"" + folder + "\"");
-            Tray.Xdotool("key Return");
+            Tray.Prompt(Tray.UploadFolder, folder, "^Connect to");
 
             Tray.Expect("^Folder Upload$");
             Assert.Contains("Folder: " + folder + "<", mTray.Page("/folderupload.html"));
