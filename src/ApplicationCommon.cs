@@ -57,14 +57,19 @@ namespace AemCompanion
 		}
 
 		/// <summary>
-		/// This runs on each timer tick, every kPollMilliseconds. Because the WinForms timer raises
-		/// Tick on the UI thread, the code after the await resumes there and can update the tray
-		/// icon.
+		/// This runs on each timer tick, kPollMilliseconds after the previous request ended. Because
+		/// the WinForms timer raises Tick on the UI thread, the code after the await resumes there
+		/// and can update the tray icon.
 		/// </summary>
 		private async void PollAem(Object sender, EventArgs e)
 		{
 			log.Debug("Making notification request to AEM");
+			mPoll.Stop();
 			var response = await RequestChanges(TargetAemHost);
+			if (mPolling)
+			{
+				mPoll.Start();
+			}
 			ProcessResponses(response);
 		}
 

@@ -58,6 +58,9 @@ namespace AemCompanion
 
         private bool mNoDisconnectMessage = false;
 
+        // The host of the last login: the credential dialog saves the Host setting before its login ends
+        private string mAuthHost = Properties.Settings.Default.Host;
+
         private bool isOptionsLoaded = false;
 
         public ContextMenus(ProcessExecutor executor, ApplicationCommon application, WebHandler web, Proxy proxy)
@@ -327,7 +330,8 @@ namespace AemCompanion
             bool isLibraryPanelSynced = LibraryPanelHandler.IsLibraryPanelSynced();
 
             // Retain this value to check if user has changed this property while interacting with app's credential dialog
-            string authHost = Properties.Settings.Default.Host;
+            string authHost = mAuthHost;
+            mAuthHost = mountedHost;
             mLowDiskSpace = false; // will be flipped later on in this method if this condition is true
 
             Properties.Settings.Default.CachePath = cachePath;

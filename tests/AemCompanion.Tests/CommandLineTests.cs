@@ -10,7 +10,7 @@ namespace AemCompanion.Tests
     /// </summary>
     public class CommandLineTests : IDisposable
     {
-        private static readonly string SyncConfig = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "AemCompanion", "sync.config");
+        internal static readonly string SyncConfig = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "AemCompanion", "sync.config");
         private readonly Tray mTray = new Tray();
 
         public CommandLineTests()

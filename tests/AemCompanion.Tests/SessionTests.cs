@@ -49,6 +49,20 @@ namespace AemCompanion.Tests
         }
 
         [Fact]
+        public void LoginToAnotherHostTypedInConnectMovesTheSyncToIt()
+        {
+            SyncHandler.EnableSync("http://old.example:4502");
+            mTray.Start();
+            Tray.Xdotool("windowfocus " + Tray.Expect("^Connect to") + " type " + mServer.Url);
+            Tray.Click("^&Go$");
+            Tray.Click("^Yes$");
+
+            LogIn();
+
+            Assert.True(Tray.WaitFor(() => File.ReadAllText(CommandLineTests.SyncConfig) == mServer.Url), File.ReadAllText(CommandLineTests.SyncConfig));
+        }
+
+        [Fact]
         public void ChangesOnTheServerShowBalloons()
         {
             mServer.Put("admin", "we-retail/a.jpg", "changed");
@@ -209,6 +223,7 @@ namespace AemCompanion.Tests
 
         public void Dispose()
         {
+            SyncHandler.DisableSync();
             mServer.Dispose();
             mTray.Dispose();
         }
