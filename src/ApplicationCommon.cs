@@ -204,7 +204,7 @@ namespace AemCompanion
 			foreach (var drive in drives)
 			{
 				// DriveInfo names look like "C:\", so the first character is the drive letter.
-				inUse.Add(drive.Name.ToCharArray()[0]);
+				inUse.Add(drive.Name[0]);
 			}
 			// Only A to Z are checked, so the result is ascending and never holds other
 			// characters.
@@ -398,7 +398,7 @@ namespace AemCompanion
 			var doc = new System.Xml.XmlDocument();
 			doc.Load(config.FilePath);
 			// If the executable's config has no root level attribute, nothing is saved.
-			var node = (System.Xml.XmlAttribute)doc.SelectSingleNode("configuration/log4net/root/level/@value");
+			var node = doc.SelectSingleNode("configuration/log4net/root/level/@value");
 			if (node != null)
 			{
 				// The level is stored uppercased, so "debug" becomes "DEBUG".

@@ -867,7 +867,7 @@ namespace AemCompanion
 
         private void GetCredentials()
         {
-            log.DebugFormat("GetCredentials: entering", new object[] {});
+            log.DebugFormat("GetCredentials: entering");
 
             dlgMount.ShowMount(Properties.Settings.Default.Host, Properties.Settings.Default.LoginUrl, Properties.Settings.Default.UseLoginUrl);
 
@@ -1124,9 +1124,9 @@ namespace AemCompanion
             DialogResult result = dlg.ShowDialog();
             if (result == DialogResult.OK)
             {
-                string json = QueryCheckedOutAssets(dlg.CheckoutPath);
+                string checkedOutAssets = QueryCheckedOutAssets(dlg.CheckoutPath);
 
-                MessageBox.Show(json);
+                MessageBox.Show(checkedOutAssets);
             }
         }
 

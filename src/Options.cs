@@ -64,7 +64,7 @@ namespace AemCompanion
                 // A letter is listed when no existing drive uses it, or when it equals the saved
                 // MountedDrive, so the mounted repository letter stays selectable even though it
                 // now shows up as in use.
-                if (!existingDrives.Contains(letter.ToString()) || ((char)letter == Properties.Settings.Default.MountedDrive)) //user can mount to used drive if it was previously mounted as the repository
+                if (!existingDrives.Contains(letter.ToString()) || (letter == Properties.Settings.Default.MountedDrive)) //user can mount to used drive if it was previously mounted as the repository
                     cmbDrive.Items.Add(letter);
             }
 
